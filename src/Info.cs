@@ -1,0 +1,20 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class Info : MonoBehaviour
+{
+	[NonSerialized] public static string username = string.Empty;
+	[NonSerialized] public static int playerNumber = 1;
+	[NonSerialized] public static int gameMode;
+
+	public virtual void Start()
+	{
+		UnityEngine.Object.DontDestroyOnLoad(gameObject);
+	}
+
+	public virtual void Update()
+	{
+		print(username + " | " + playerNumber.ToString());
+	}
+}

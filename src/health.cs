@@ -1,0 +1,33 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class Health : MonoBehaviour
+{
+	[NonSerialized] public static int health = 100;
+
+	public virtual void Update()
+	{
+		if (health < 0)
+		{
+			health = 0;
+		}
+		if (health == 0)
+		{
+			GameObject gameObject = GameObject.FindWithTag("MainCamera");
+			UnityEngine.Object.Destroy(gameObject);
+		}
+		guiText.text = "Health: " + health.ToString();
+	}
+
+	public virtual void DamageOther(int amtd, NetworkPlayer target)
+	{
+		networkView.RPC("Damage", target, amtd);
+	}
+
+	[RPC]
+	public virtual void Damage(int amt)
+	{
+		health -= amt;
+	}
+}
