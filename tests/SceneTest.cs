@@ -1,0 +1,31 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Tests share the stand-in's static state: each starts from an empty scene and runs frames through it.
+public abstract class SceneTest
+{
+	protected SceneTest()
+	{
+		Network.Disconnect();
+		Engine.scenes[""] = () => { };
+		Application.LoadLevel("");
+		Engine.Frame(0);
+	}
+
+	protected static void Frames(int count, float step = 0.02f)
+	{
+		for (int i = 0; i < count; i++) Engine.Frame(step);
+	}
+
+	protected static GameObject Make(string name, params Type[] components)
+	{
+		var gameObject = new GameObject(name);
+		foreach (var type in components) gameObject.AddComponent(type);
+		return gameObject;
+	}
+
+	protected static T Get<T>(GameObject gameObject) where T : Component => (T)gameObject.GetComponent(typeof(T));
+}
