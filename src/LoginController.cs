@@ -75,6 +75,7 @@ public class LoginController:MonoBehaviour {
                 yield return null;
             }
             print("Out of loop");
+            done = false;
             if(!error && pass== "\uFEFFUsername not in database"){
                 StartCoroutine(postLogin(username,password));
                 print("posting!");
@@ -82,6 +83,15 @@ public class LoginController:MonoBehaviour {
 
         }
 
+    }
+    void OnGUI(){
+        username = GUI.TextField(new Rect(10, 10, 200, 20), username);
+        password = GUI.PasswordField(new Rect(10, 40, 200, 20), password, mask[0]);
+        addNew = GUI.Toggle(new Rect(10, 70, 200, 20), addNew, "New account");
+        if(GUI.Button(new Rect(10, 100, 100, 30), addNew ? "Register" : "Login")){
+            StartCoroutine(addNew ? SubmitLogin() : Login());
+        }
+        GUI.Label(new Rect(10, 140, 300, 20), pass);
     }
 	public void Main () {}
 }

@@ -20,11 +20,9 @@ public class BattleTests : SceneTest
 		Frames(1);
 		Engine.mouse = 1;
 		Frames(1);
-		var bullet = GameObject.Find("Bullet(Clone)");
-		var script = Get<BulletScript>(bullet);
-		Assert.Equal((5f, new Vector3(1, 2, 5)), (Mana.mana, bullet.transform.position));
-		Assert.Equal((5f, 7, ammo), (script.speed, script.damage, script.onDeath));
-		Object.Destroy(bullet);
+		var bullet = Get<BulletScript>(GameObject.Find("Bullet(Clone)"));
+		Assert.Equal((5f, new Vector3(1, 2, 5), 5f, 7, ammo), (Mana.mana, bullet.transform.position, bullet.speed, bullet.damage, bullet.onDeath));
+		Object.Destroy(bullet.gameObject);
 		Engine.mouse = 1;
 		Frames(1);
 		Assert.Equal(5, Mana.mana);
@@ -64,14 +62,13 @@ public class BattleTests : SceneTest
 		Health.health = 100;
 		Make("Camera").tag = "MainCamera";
 		var health = Get<Health>(Make("Health", typeof(GUIText), typeof(NetworkView), typeof(Health)));
-		health.DamageOther(30, Network.player);
-		Frames(1);
-		Assert.Contains("GUIText: Health: 70", Engine.screen);
-		Assert.NotNull(GameObject.FindWithTag("MainCamera"));
-		health.DamageOther(80, Network.player);
-		Frames(1);
-		Assert.Equal("Health: 0", health.guiText.text);
-		Assert.Null(GameObject.FindWithTag("MainCamera"));
+		foreach (var (damage, shown, alive) in new[] { (30, "GUIText: Health: 70", true), (80, "GUIText: Health: 0", false) })
+		{
+			health.DamageOther(damage, Network.player);
+			Frames(1);
+			Assert.Contains(shown, Engine.screen);
+			Assert.Equal(alive, GameObject.FindWithTag("MainCamera") != null);
+		}
 	}
 
 	[Fact]
@@ -102,8 +99,7 @@ public class BattleTests : SceneTest
 		{
 			Engine.Message(button, "OnMouseDown");
 			Frames(2, 1);
-			Assert.Same(controller.yellow, button.renderer.material);
-			Assert.InRange(door.position.y, 6, 19);
+			Assert.Equal((controller.yellow, true), (button.renderer.material, door.position.y is > 6 and < 19));
 			Frames(20, 1);
 			Assert.Equal((y, end), (door.position.y, button.renderer.material));
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +19,17 @@ public abstract class SceneTest
 	protected static void Frames(int count, float step = 0.02f)
 	{
 		for (int i = 0; i < count; i++) Engine.Frame(step);
+	}
+
+	// Runs frames in real time until what a test waits for from another player or the service is there.
+	protected static void Until(Func<bool> done)
+	{
+		for (int i = 0; i < 200 && !done(); i++)
+		{
+			Frames(1);
+			Thread.Sleep(10);
+		}
+		Frames(3);
 	}
 
 	protected static GameObject Make(string name, params Type[] components)

@@ -8,14 +8,7 @@ namespace Boo.Lang.Runtime
 	{
 		public static int UnboxInt32(object value) => Convert.ToInt32(value);
 
-		public static object InvokeBinaryOperator(string operatorName, object lhs, object rhs) => operatorName switch
-		{
-			"op_Addition" => (dynamic)lhs + (dynamic)rhs,
-			"op_Subtraction" => (dynamic)lhs - (dynamic)rhs,
-			"op_Multiply" => (dynamic)lhs * (dynamic)rhs,
-			"op_Division" => (dynamic)lhs / (dynamic)rhs,
-			_ => throw new MissingMethodException(operatorName),
-		};
+		public static object InvokeBinaryOperator(string operatorName, object lhs, object rhs) => operatorName == "op_Subtraction" ? (dynamic)lhs - (dynamic)rhs : throw new MissingMethodException(operatorName);
 
 		// Sets a field or property; a Type as the target names a static member of that type.
 		public static void SetProperty(object target, string name, object value)

@@ -86,8 +86,7 @@ namespace UnityEngine
 
 		internal static void Broadcast(string message, params object[] args) => Broadcast(objects.SelectMany(o => o.components).ToList(), message, args);
 
-		// A message method is found whatever its access, and called without the arguments if it takes none;
-		// one that returns IEnumerator runs as a coroutine. An exception is logged and the frame goes on.
+		// Finds a message method whatever its access; an IEnumerator runs as a coroutine; an exception is logged.
 		internal static void Broadcast(IEnumerable<Component> components, string message, params object[] args)
 		{
 			foreach (var component in components)
@@ -104,7 +103,6 @@ namespace UnityEngine
 			}
 		}
 
-		// Runs a coroutine to its next yield, and keeps it until what it waits for is there.
 		internal static void Run(MonoBehaviour owner, IEnumerator routine)
 		{
 			try
