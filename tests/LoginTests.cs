@@ -1,6 +1,5 @@
 using System;
 using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -19,15 +18,6 @@ public class LoginTests : SceneTest, IDisposable
 	}
 
 	public void Dispose() => service.Close();
-
-	static int FreePort()
-	{
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		return port;
-	}
 
 	static LoginController Login(string url)
 	{

@@ -1,4 +1,6 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -30,6 +32,15 @@ public abstract class SceneTest
 			Thread.Sleep(10);
 		}
 		Frames(3);
+	}
+
+	protected static int FreePort()
+	{
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		return port;
 	}
 
 	protected static GameObject Make(string name, params Type[] components)
