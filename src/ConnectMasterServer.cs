@@ -106,17 +106,17 @@ public class ConnectMasterServer : MonoBehaviour
 				doneTesting = true;
 				break;
 			case ConnectionTesterStatus.NATpunchthroughFullCone:
-				testMessage = "Symmetric NAT type, cannot do NAT punchthrough to other symmetric types nor port restricted type.";
-				useNat = true;
-				doneTesting = true;
-				break;
-			case ConnectionTesterStatus.NATpunchthroughAddressRestrictedCone:
 				testMessage = "Full cone type, NAT punchthrough fully supported.";
 				useNat = true;
 				doneTesting = true;
 				break;
-			case ConnectionTesterStatus.PublicIPIsConnectable:
+			case ConnectionTesterStatus.NATpunchthroughAddressRestrictedCone:
 				testMessage = "Address-restricted cone type, NAT punchthrough fully supported.";
+				useNat = true;
+				doneTesting = true;
+				break;
+			case ConnectionTesterStatus.PublicIPIsConnectable:
+				testMessage = "Directly connectable public IP address.";
 				useNat = false;
 				doneTesting = true;
 				break;
@@ -209,7 +209,7 @@ public class ConnectMasterServer : MonoBehaviour
 			{
 				MasterServer.ClearHostList();
 				UnityEngine.Object.Destroy(gameObject.GetComponent("Chat"));
-				MasterServer.RequestHostList(gameName);
+				MasterServer.RequestHostList("WC2");
 				lastHostListRequest = Time.realtimeSinceStartup;
 				Debug.Log("Refresh Click");
 			}
@@ -271,7 +271,7 @@ public class ConnectMasterServer : MonoBehaviour
 		{
 			yield break;
 		}
-		int count = 0;
+		int count = 1;
 		NetworkPlayer[] array = Network.connections;
 		int length = array.Length;
 		for (int i = 0; i < length; i++)

@@ -7,6 +7,7 @@ public class Info : MonoBehaviour
 	[NonSerialized] public static string username = string.Empty;
 	[NonSerialized] public static int playerNumber = 1;
 	[NonSerialized] public static int gameMode;
+	[NonSerialized] public static int team;
 
 	public virtual void Start()
 	{
