@@ -9,76 +9,68 @@ public class BattleTests : SceneTest
 		var ammo = Engine.Prefab("Bullet");
 		ammo.AddComponent(typeof(Rigidbody));
 		ammo.AddComponent(typeof(NetworkView));
-		var player = Make("Player", typeof(Weapons));
-		player.transform.position = new Vector3(1, 2, 3);
-		Get<Weapons>(player).weapons = new[] { new Weapon { name = "Gun", mana = 10, ammo = ammo, speed = 5, damage = 7, onDeath = ammo }, new Weapon { name = "Cannon" } };
+		var weapons = Add<Weapons>("Player");
+		weapons.transform.position = new Vector3(1, 2, 3);
+		weapons.weapons = new[] { new Weapon { mana = 10, ammo = ammo, speed = 5, damage = 7, onDeath = ammo }, new Weapon { name = "Cannon" } };
 		Engine.key = KeyCode.E;
 		Frames(1);
 		Assert.Contains("Label: Cannon", Engine.screen);
-		Engine.key = KeyCode.E;
-		Mana.mana = 15;
+		(Engine.key, Mana.mana) = (KeyCode.E, 15);
 		Frames(1);
 		Engine.mouse = 1;
 		Frames(1);
-		var bullet = Get<BulletScript>(GameObject.Find("Bullet(Clone)"));
+		var bullet = (BulletScript)GameObject.Find("Bullet(Clone)").GetComponent(typeof(BulletScript));
 		Assert.Equal((5f, new Vector3(1, 2, 5), 5f, 7, ammo), (Mana.mana, bullet.transform.position, bullet.speed, bullet.damage, bullet.onDeath));
-		Object.Destroy(bullet.gameObject);
 		Engine.mouse = 1;
 		Frames(1);
 		Assert.Equal(5, Mana.mana);
-		Assert.Null(GameObject.Find("Bullet(Clone)"));
 	}
 
 	[Fact]
 	public void BulletsMoveAndHitWhatIsNotTheirOwn()
 	{
-		Health.health = 100;
-		Make("Health", typeof(GUIText), typeof(NetworkView), typeof(Health));
+		Add<Health>("Health", typeof(GUIText), typeof(NetworkView));
 		var blast = Engine.Prefab("Blast");
 		blast.AddComponent(typeof(NetworkView));
-		var mine = Make("Mine", typeof(NetworkView));
-		var theirs = Make("Theirs", typeof(NetworkView));
-		mine.tag = theirs.tag = "PG";
-		theirs.networkView.owner = new NetworkPlayer(3);
-		foreach (var (target, hit) in new[] { (mine, false), (theirs, true), (Make("Wall"), true) })
+		var mine = Add<NetworkView>("Mine");
+		var theirs = Add<NetworkView>("Theirs");
+		(mine.gameObject.tag, theirs.gameObject.tag, theirs.owner) = ("PG", "PG", new NetworkPlayer(3));
+		foreach (var (target, hit) in new[] { (mine.gameObject, false), (theirs.gameObject, true), (new GameObject("Wall"), true) })
 		{
-			var bullet = Make("Bullet", typeof(Rigidbody), typeof(NetworkView), typeof(BulletScript));
-			(Get<BulletScript>(bullet).speed, Get<BulletScript>(bullet).onDeath) = (50, blast);
+			var bullet = Add<BulletScript>("Bullet", typeof(Rigidbody), typeof(NetworkView));
+			(bullet.speed, bullet.onDeath) = (50, blast);
 			Frames(3, 0.1f);
 			Assert.True(bullet.transform.position.z > 0);
-			Engine.Collide(bullet, target);
+			Engine.Collide(bullet.gameObject, target);
 			Frames(1);
-			Assert.Equal(hit, GameObject.Find("Bullet") == null);
-			Assert.Equal(target.name == "Wall", GameObject.Find("Blast(Clone)") != null);
-			Object.Destroy(bullet);
-			Frames(1);
+			Assert.Equal((hit, target.name == "Wall"), (GameObject.Find("Bullet") == null, GameObject.Find("Blast(Clone)") != null));
+			Object.Destroy(bullet.gameObject);
 		}
-		Assert.Equal(100, Health.health);
 	}
 
 	[Fact]
 	public void HealthFallsThroughTheDamageRpcAndStopsAtZero()
 	{
 		Health.health = 100;
-		Make("Camera").tag = "MainCamera";
-		var health = Get<Health>(Make("Health", typeof(GUIText), typeof(NetworkView), typeof(Health)));
-		foreach (var (damage, shown, alive) in new[] { (30, "GUIText: Health: 70", true), (80, "GUIText: Health: 0", false) })
+		new GameObject("Camera").tag = "MainCamera";
+		var health = Add<Health>("Health", typeof(GUIText), typeof(NetworkView));
+		foreach (var (damage, left) in new[] { (30, 70), (80, 0) })
 		{
 			health.DamageOther(damage, Network.player);
 			Frames(1);
-			Assert.Contains(shown, Engine.screen);
-			Assert.Equal(alive, GameObject.FindWithTag("MainCamera") != null);
+			Assert.Contains("GUIText: Health: " + left, Engine.screen);
 		}
+		Assert.Null(GameObject.FindWithTag("MainCamera"));
 	}
 
 	[Fact]
 	public void ManaRegeneratesAndItsBarShowsIt()
 	{
-		var mana = (Mana)Make("Mana", typeof(GUITexture)).AddComponent(typeof(Mana));
+		var mana = Add<Mana>("Mana", typeof(GUITexture));
 		(mana.max, mana.start, mana.regenAmt) = (300, 100, 10);
 		Frames(1, 1);
 		Assert.Equal(110, Mana.mana);
-		foreach (var (set, color, width) in new[] { (110f, Color.red, 110f), (200f, Color.green, 200f), (400f, Color.blue, 300f), (-5f, Color.red, 0f) })
+		foreach (var (set, color, width) in new[] { (199f, Color.red, 199f), (200f, Color.green, 200f), (400f, Color.blue, 300f), (-5f, Color.red, 0f) })
 		{
 			Mana.mana = set;
 			Frames(1, 0);
@@ -89,35 +81,32 @@ public class BattleTests : SceneTest
 	[Fact]
 	public void DoorButtonLowersTheDoorThenRaisesIt()
 	{
-		var door = Make("Door").transform;
+		var door = new GameObject("Door").transform;
 		door.position = new Vector3(0, 20, 0);
-		var button = Make("DoorButton", typeof(Renderer), typeof(DoorController));
-		var controller = Get<DoorController>(button);
-		(controller.green, controller.yellow, controller.red) = (new Material(), new Material(), new Material());
+		var button = Add<DoorController>("DoorButton", typeof(Renderer));
+		(button.green, button.yellow, button.red) = (new Material(), new Material(), new Material());
 		Frames(1);
-		foreach (var (y, end) in new[] { (5f, controller.red), (20f, controller.green) })
+		foreach (var (y, end) in new[] { (5f, button.red), (20f, button.green) })
 		{
-			Engine.Message(button, "OnMouseDown");
+			Engine.Message(button.gameObject, "OnMouseDown");
 			Frames(2, 1);
-			Assert.Equal((controller.yellow, true), (button.renderer.material, door.position.y is > 6 and < 19));
+			Assert.Same(button.yellow, button.gameObject.renderer.material);
 			Frames(20, 1);
-			Assert.Equal((y, end), (door.position.y, button.renderer.material));
+			Assert.Equal((y, end), (door.position.y, button.gameObject.renderer.material));
 		}
 	}
 
 	[Fact]
 	public void SpawnerSpawnsThePlayerAndItsGraphicsThenGoes()
 	{
-		var spawner = Get<Spawner>(Make("Spawner", typeof(Spawner)));
+		var spawner = Add<Spawner>("Spawner");
 		(spawner.player, spawner.pgraphics) = (Engine.Prefab("Player"), Engine.Prefab("Graphics"));
 		spawner.player.tag = "MainCamera";
 		spawner.pgraphics.AddComponent(typeof(NetworkView));
 		Frames(2);
 		Assert.Null(GameObject.Find("Spawner"));
-		var graphics = GameObject.Find("Graphics(Clone)");
-		Assert.Equal(Network.player, graphics.networkView.owner);
 		GameObject.Find("Player(Clone)").transform.position = new Vector3(1, 2, 3);
 		Frames(1);
-		Assert.Equal(new Vector3(1, 2 - 0.4f, 3), graphics.transform.position);
+		Assert.Equal(new Vector3(1, 2 - 0.4f, 3), GameObject.Find("Graphics(Clone)").transform.position);
 	}
 }

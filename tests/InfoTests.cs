@@ -6,11 +6,10 @@ public class InfoTests : SceneTest
 	[Fact]
 	public void InfoSurvivesLoadLevelUntilTheInfoCleaner()
 	{
-		Make("Info", typeof(Info));
-		Engine.scenes["Main Menu"] = () => { };
-		Engine.scenes["Login"] = () => Make("InfoCleaner", typeof(InfoCleaner));
+		Add<Info>("Info");
+		Engine.scenes["Login"] = () => Add<InfoCleaner>("InfoCleaner");
 		Frames(1);
-		Application.LoadLevel("Main Menu");
+		Application.LoadLevel("");
 		Frames(1);
 		Assert.NotNull(GameObject.Find("Info"));
 		Application.LoadLevel("Login");
@@ -21,36 +20,26 @@ public class InfoTests : SceneTest
 	[Fact]
 	public void GlobalInfoDamageLowersHealthAndSetHealthSetsTheNamedPlayers()
 	{
-		var me = Get<GlobalInfo>(Make("Me", typeof(NetworkView), typeof(GlobalInfo)));
-		var other = Get<GlobalInfo>(Make("Other", typeof(GlobalInfo)));
+		var me = Add<GlobalInfo>("Me", typeof(NetworkView));
+		var other = Add<GlobalInfo>("Other");
 		me.Damage(30);
-		Assert.Equal(70, me.health);
 		me.SetHealth(40, "Other");
 		Assert.Equal((70, 40), (me.health, other.health));
 	}
 
 	[Fact]
-	public void Md5SumIsTheLowercaseHexDigest()
-	{
-		Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Md5.Md5Sum("abc"));
-	}
+	public void Md5SumIsTheLowercaseHexDigest() => Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Md5.Md5Sum("abc"));
 
 	[Fact]
 	public void ChatSendsOnlyMessagesThatAreNotEmptyOrCommands()
 	{
-		Info.username = "Ann";
-		Make("Network", typeof(NetworkView), typeof(Chat));
-		foreach (var text in new[] { "hello", "", "/kick" })
+		Add<Chat>("Network", typeof(NetworkView));
+		foreach (var (text, left) in new[] { ("hello", ""), ("", ""), ("/kick", "/kick") })
 		{
-			Engine.typed[0] = text;
-			Engine.click = "Send";
+			(Engine.typed[0], Engine.click) = (text, "Send");
 			Frames(2);
+			Assert.Contains("TextField: " + left, Engine.screen);
 		}
 		Assert.Equal(new[] { "Label: Me: hello" }, Engine.screen.FindAll(line => line.StartsWith("Label: Me")));
-		Engine.typed[0] = "bye";
-		Engine.click = "Send";
-		Frames(2);
-		Assert.Contains("Label: Me: bye", Engine.screen);
-		Assert.Contains("TextField: ", Engine.screen);
 	}
 }

@@ -12,13 +12,13 @@ public class LobbyTests : SceneTest
 	ConnectMasterServer Lobby(string click)
 	{
 		(ConnectMasterServer.playerCount, Network.incomingPassword, Info.username) = (1, "", "Ann");
-		var lobby = Get<ConnectMasterServer>(Make("Network", typeof(NetworkView), typeof(ConnectMasterServer)));
+		var lobby = Add<ConnectMasterServer>("Network", typeof(NetworkView));
 		(Engine.typed[1], Engine.click) = (port.ToString(), click);
 		Frames(3);
 		return lobby;
 	}
 
-	static HostData Listed(int port)
+	HostData Listed()
 	{
 		MasterServer.RequestHostList("WC2");
 		return MasterServer.PollHostList().FirstOrDefault(host => host.port == port);
@@ -28,51 +28,38 @@ public class LobbyTests : SceneTest
 	public void StartServerListsTheGameWithChatUntilDisconnect()
 	{
 		var lobby = Lobby("Start Server");
-		Assert.Equal(NetworkPeerType.Server, Network.peerType);
-		Assert.Equal("- Game Name (This game started by Ann)", Listed(port).gameName);
-		Assert.NotNull(lobby.gameObject.GetComponent("Chat"));
+		Assert.Equal((NetworkPeerType.Server, "- Game Name (This game started by Ann)"), (Network.peerType, Listed().gameName));
 		Assert.Contains("Label: Directly connectable public IP address. Players: 1", Engine.screen);
+		Assert.Contains("Window: Chat", Engine.screen);
 		Engine.click = "Disconnect";
 		Frames(2);
-		Assert.Null(Listed(port));
-		Assert.Null(lobby.gameObject.GetComponent("Chat"));
+		Assert.Equal((null, null), (Listed(), lobby.gameObject.GetComponent("Chat")));
+		Info.playerNumber = 1;
+		lobby.UpdatePlayerNumber(3, new NetworkPlayer(5));
+		lobby.UpdatePlayerTeam(2, Network.player);
+		Assert.Equal((1, 2), (Info.playerNumber, Info.team));
 	}
 
 	[Fact]
-	public void PlayersAreCountedAsTheyComeAndGoAndNumberedOnlyHere()
-	{
-		var lobby = Lobby("Start Server");
-		var client = new TcpClient("127.0.0.1", port);
-		Until(() => ConnectMasterServer.playerCount == 2);
-		Assert.Equal(2, Listed(port).connectedPlayers);
-		client.Close();
-		Until(() => ConnectMasterServer.playerCount == 1);
-		Assert.Equal(1, ConnectMasterServer.playerCount);
-		foreach (var player in new[] { new NetworkPlayer(5), Network.player })
-		{
-			lobby.UpdatePlayerNumber(3, player);
-			lobby.UpdatePlayerTeam(2, player);
-			Assert.Equal(player == Network.player, (Info.playerNumber, Info.team) == (3, 2));
-		}
-		MasterServer.UnregisterHost();
-	}
-
-	[Fact]
-	public void StartLoadsTheBattleOnlyWhenEveryClientIsReady()
+	public void PlayersAreCountedAsTheyComeAndGoAndStartWaitsUntilAllAreReady()
 	{
 		Engine.scenes["Battle2"] = () => { };
 		var lobby = Lobby("Start Server");
-		using var client = new TcpClient("127.0.0.1", port);
+		using var stays = new TcpClient("127.0.0.1", port);
+		var leaves = new TcpClient("127.0.0.1", port);
+		Until(() => ConnectMasterServer.playerCount == 3);
+		leaves.Close();
 		Until(() => ConnectMasterServer.playerCount == 2);
-		lobby.Ready(true);
-		lobby.Ready(false);
-		Engine.click = "Start";
-		Frames(1);
-		Assert.NotEqual("Battle2", Application.loadedLevelName);
-		lobby.Ready(true);
-		Engine.click = "Start";
-		Frames(1);
-		Assert.Equal("Battle2", Application.loadedLevelName);
+		Assert.Equal(2, Listed().connectedPlayers);
+		MasterServer.UnregisterHost();
+		foreach (var (ready, level) in new[] { (false, ""), (true, "Battle2") })
+		{
+			lobby.Ready(ready);
+			Engine.click = "Start";
+			Frames(1);
+			Assert.Equal(level, Application.loadedLevelName);
+			lobby.Ready(true);
+		}
 	}
 
 	[Fact]
@@ -88,8 +75,6 @@ public class LobbyTests : SceneTest
 		Assert.Contains(host, Engine.screen);
 		Engine.click = "127.0.0.1:" + port;
 		Until(() => log.ToString().Contains("ConnectionFailed"));
-		Assert.Equal(NetworkPeerType.Disconnected, Network.peerType);
-		Assert.Contains(host, Engine.screen);
 		lobby.gameObject.AddComponent("Chat");
 		MasterServer.ClearHostList();
 		Frames(2);

@@ -23,7 +23,7 @@ public abstract class SceneTest
 		for (int i = 0; i < count; i++) Engine.Frame(step);
 	}
 
-	// Runs frames in real time until what a test waits for from another player or the service is there.
+	// Runs frames in real time until what a test waits for from another process is there.
 	protected static void Until(Func<bool> done)
 	{
 		for (int i = 0; i < 200 && !done(); i++)
@@ -43,12 +43,10 @@ public abstract class SceneTest
 		return port;
 	}
 
-	protected static GameObject Make(string name, params Type[] components)
+	protected static T Add<T>(string name, params Type[] others) where T : Component
 	{
 		var gameObject = new GameObject(name);
-		foreach (var type in components) gameObject.AddComponent(type);
-		return gameObject;
+		foreach (var type in others) gameObject.AddComponent(type);
+		return (T)gameObject.AddComponent(typeof(T));
 	}
-
-	protected static T Get<T>(GameObject gameObject) where T : Component => (T)gameObject.GetComponent(typeof(T));
 }

@@ -1,5 +1,4 @@
-// Stand-in for the game's web login service (addscore.php and display.php), not the service: accounts are kept
-// in memory while it runs, and it answers in UTF-8 with a byte-order mark as those PHP files did.
+// Stand-in for the game's web login service (addscore.php, display.php): accounts in memory, answers as the PHP did.
 using System;
 using System.Collections.Concurrent;
 using System.Net;

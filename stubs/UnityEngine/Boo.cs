@@ -1,5 +1,4 @@
-// Stand-in for the Boo and UnityScript runtimes that Unity ships beside the engine (Boo.Lang.Runtime,
-// UnityScript.Lang): NuGet serves neither, so this is a small working replacement of what the scripts call.
+// Stand-in for the Boo and UnityScript runtimes that Unity ships, which NuGet doesn't serve: what the scripts call.
 using System;
 
 namespace Boo.Lang.Runtime
@@ -10,15 +9,8 @@ namespace Boo.Lang.Runtime
 
 		public static object InvokeBinaryOperator(string operatorName, object lhs, object rhs) => operatorName == "op_Subtraction" ? (dynamic)lhs - (dynamic)rhs : throw new MissingMethodException(operatorName);
 
-		// Sets a field or property; a Type as the target names a static member of that type.
-		public static void SetProperty(object target, string name, object value)
-		{
-			var type = target as Type ?? target.GetType();
-			var instance = target is Type ? null : target;
-			var field = type.GetField(name);
-			if (field != null) field.SetValue(instance, value);
-			else type.GetProperty(name).SetValue(instance, value);
-		}
+		// A Type as the target names a static field of that type.
+		public static void SetProperty(object target, string name, object value) => (target as Type ?? target.GetType()).GetField(name).SetValue(target is Type ? null : target, value);
 	}
 }
 

@@ -1,5 +1,4 @@
-// Stand-in for Unity 4's player loop and GUI, not Unity: nothing is drawn; each frame's GUI is kept as lines
-// in Engine.screen, and the host (a test or the example) clicks, types, presses and collides through Engine.
+// Stand-in for Unity 4's player loop and GUI, not Unity: each frame's GUI is kept as lines in Engine.screen.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,7 +21,6 @@ namespace UnityEngine
 		static readonly List<(MonoBehaviour owner, IEnumerator routine, Func<bool> ready)> routines = new();
 		static int frame, fields;
 
-		// An object that is only ever copied: out of the scene, unseen by Find, sent no messages.
 		public static GameObject Prefab(string name)
 		{
 			var prefab = new GameObject(name) { live = false };
@@ -41,7 +39,7 @@ namespace UnityEngine
 			Time.time += step;
 			Time.realtimeSinceStartup += step;
 			while (Network.inbox.TryDequeue(out var received)) received();
-			var all = objects.SelectMany(o => o.components).ToList();
+			var all = All();
 			var starting = all.Where(c => !c.started).ToList();
 			starting.ForEach(c => c.started = true);
 			Broadcast(starting, "Start");
@@ -56,7 +54,7 @@ namespace UnityEngine
 			screen.Clear();
 			fields = 0;
 			Broadcast(all, "OnGUI");
-			foreach (var component in objects.SelectMany(o => o.components))
+			foreach (var component in All())
 			{
 				if (component is GUIText text) screen.Add("GUIText: " + text.text);
 				if (component is GUITexture texture) screen.Add("GUITexture: " + texture.color + " width " + texture.pixelInset.width);
@@ -84,7 +82,8 @@ namespace UnityEngine
 			gameObject.components.ForEach(c => c.gone = true);
 		}
 
-		internal static void Broadcast(string message, params object[] args) => Broadcast(objects.SelectMany(o => o.components).ToList(), message, args);
+		static List<Component> All() => objects.SelectMany(o => o.components).ToList();
+		internal static void Broadcast(string message, params object[] args) => Broadcast(All(), message, args);
 
 		// Finds a message method whatever its access; an IEnumerator runs as a coroutine; an exception is logged.
 		internal static void Broadcast(IEnumerable<Component> components, string message, params object[] args)
@@ -145,8 +144,7 @@ namespace UnityEngine
 		public static void Label(Rect position, string text) => Engine.Draw("Label: " + text, text);
 		public static bool Button(Rect position, string text) => Engine.Draw("Button: " + text, text);
 		public static bool Toggle(Rect position, bool value, string text) => Engine.Draw("Toggle " + value + ": " + text, text) != value;
-		public static string TextField(Rect position, string text) => Engine.Field("TextField", text, int.MaxValue, '\0');
-		public static string TextField(Rect position, string text, int maxLength) => Engine.Field("TextField", text, maxLength, '\0');
+		public static string TextField(Rect position, string text, int maxLength = int.MaxValue) => Engine.Field("TextField", text, maxLength, '\0');
 		public static string PasswordField(Rect position, string password, char maskChar) => Engine.Field("PasswordField", password, int.MaxValue, maskChar);
 		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) => scrollPosition;
 		public static void EndScrollView() { }

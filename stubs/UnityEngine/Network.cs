@@ -1,5 +1,4 @@
-// Stand-in for Unity 4's networking and master server, not Unity's: players on this machine join over TCP on
-// the loopback; the master server's list is a folder of files. Network.Instantiate copies to no other player.
+// Stand-in for Unity 4's networking, WWW and master server, not Unity's: players join over TCP on the loopback.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -7,8 +6,11 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace UnityEngine
 {
@@ -64,26 +66,26 @@ namespace UnityEngine
 			Go(() =>
 			{
 				TcpClient client = null;
+				object[] welcome = null;
 				try
 				{
 					client = new TcpClient(IPs[0], remotePort);
+					welcome = Read(new BinaryReader(client.GetStream()));
 				}
 				finally
 				{
-					if (client == null) inbox.Enqueue(() => Failed(NetworkConnectionError.ConnectionFailed));
+					if (welcome == null) inbox.Enqueue(() =>
+					{
+						peerType = NetworkPeerType.Disconnected;
+						Engine.Broadcast("OnFailedToConnect", client == null ? NetworkConnectionError.ConnectionFailed : NetworkConnectionError.InvalidPassword);
+					});
 				}
-				var reader = new BinaryReader(client.GetStream());
-				var answer = Read(reader);
 				inbox.Enqueue(() =>
 				{
-					if (answer[0] is "refused") Failed(NetworkConnectionError.InvalidPassword);
-					else
-					{
-						(player, peerType, links[0]) = (new NetworkPlayer((int)answer[1]), NetworkPeerType.Client, new BinaryWriter(client.GetStream()));
-						Engine.Broadcast("OnConnectedToServer");
-					}
+					(player, peerType, links[0]) = (new NetworkPlayer((int)welcome[0]), NetworkPeerType.Client, new BinaryWriter(client.GetStream()));
+					Engine.Broadcast("OnConnectedToServer");
 				});
-				Listen(0, reader);
+				Listen(0, new BinaryReader(client.GetStream()));
 			});
 		}
 
@@ -95,29 +97,20 @@ namespace UnityEngine
 			(peerType, player) = (NetworkPeerType.Disconnected, default);
 		}
 
-		static void Failed(NetworkConnectionError error)
-		{
-			peerType = NetworkPeerType.Disconnected;
-			Engine.Broadcast("OnFailedToConnect", error);
-		}
-
 		static void Join(TcpClient client)
 		{
-			var link = new BinaryWriter(client.GetStream());
 			if (incomingPassword != "")
 			{
-				Write(link, "refused");
 				client.Close();
 				return;
 			}
 			int id = next++;
-			Write(links[id] = link, "id", id);
+			Write(links[id] = new BinaryWriter(client.GetStream()), id);
 			Go(() => Listen(id, new BinaryReader(client.GetStream())));
 			Engine.Broadcast("OnPlayerConnected", new NetworkPlayer(id));
 			MasterServer.Update();
 		}
 
-		// Hands one player's messages to the next frame until its link closes.
 		static void Listen(int from, BinaryReader reader)
 		{
 			try
@@ -152,15 +145,19 @@ namespace UnityEngine
 				foreach (var link in links.Where(l => l.Key != sender && (peerType == NetworkPeerType.Client || Receives(l.Key)))) Write(link.Value, message);
 		}
 
+		// A link that broke is left to its reader, which reports the loss.
 		static void Write(BinaryWriter writer, params object[] message)
 		{
-			writer.Write(message.Length);
-			foreach (var part in message)
+			try
 			{
-				writer.Write(part.GetType().FullName);
-				writer.Write(part is NetworkPlayer p ? p.id.ToString() : Convert.ToString(part, CultureInfo.InvariantCulture));
+				writer.Write(message.Length);
+				foreach (var part in message)
+				{
+					writer.Write(part.GetType().FullName);
+					writer.Write(part is NetworkPlayer p ? p.id.ToString() : Convert.ToString(part, CultureInfo.InvariantCulture));
+				}
 			}
-			writer.Flush();
+			catch (IOException) { }
 		}
 
 		static object[] Read(BinaryReader reader) => Enumerable.Range(0, reader.ReadInt32()).Select(_ => (type: reader.ReadString(), value: reader.ReadString()))
@@ -177,7 +174,6 @@ namespace UnityEngine
 		public bool useNat;
 	}
 
-	// One file a registered host, in a folder of the temp folder that every player on this machine reads.
 	public static class MasterServer
 	{
 		public static string ipAddress;
@@ -209,5 +205,19 @@ namespace UnityEngine
 
 		public static void ClearHostList() => hosts = new HostData[0];
 		public static HostData[] PollHostList() => hosts;
+	}
+
+	// An HTTP GET; its body is decoded as UTF-8 with a leading byte-order mark kept as '\uFEFF', as Unity's WWW keeps it.
+	public class WWW
+	{
+		static readonly HttpClient http = new HttpClient();
+		readonly Task<byte[]> download;
+
+		public WWW(string url) => download = http.GetByteArrayAsync(url);
+
+		public bool isDone => download.IsCompleted;
+		public string error => download.IsFaulted ? download.Exception.InnerException.Message : null;
+		public string text => download.IsCompletedSuccessfully ? Encoding.UTF8.GetString(download.Result) : "";
+		public static string EscapeURL(string s) => Uri.EscapeDataString(s);
 	}
 }

@@ -12,7 +12,7 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) => Engine.doomed.Add(obj);
 
-		public static void DontDestroyOnLoad(Object target) => ((target as Component)?.gameObject ?? (GameObject)target).kept = true;
+		public static void DontDestroyOnLoad(Object target) => ((GameObject)target).kept = true;
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
@@ -68,7 +68,6 @@ namespace UnityEngine
 		public Transform transform => gameObject.transform;
 		public Rigidbody rigidbody => Get<Rigidbody>();
 		public Collider collider => Get<Collider>();
-		public Renderer renderer => gameObject.renderer;
 		public NetworkView networkView => gameObject.networkView;
 		public GUIText guiText => Get<GUIText>();
 		public GUITexture guiTexture => Get<GUITexture>();
