@@ -88,7 +88,7 @@ namespace UnityEngine
 
 	public class Rigidbody : Component
 	{
-		public Vector3 velocity;
+		internal Vector3 velocity;
 		public void AddRelativeForce(Vector3 force) => velocity += force;
 		void Update() => transform.position += velocity * Time.deltaTime;
 	}
