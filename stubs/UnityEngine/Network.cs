@@ -140,7 +140,7 @@ namespace UnityEngine
 		{
 			var target = (string)message[0];
 			bool Receives(int id) => target == "All" || target == "Others" && id != sender || target == "Server" && id == 0 || target == id.ToString();
-			if (Receives(player.id) && GameObject.Find((string)message[1]) is GameObject gameObject) Engine.Broadcast(gameObject.components.ToList(), (string)message[2], message.Skip(3).ToArray());
+			if (Receives(player.id) && GameObject.Find((string)message[1]) is GameObject gameObject) Engine.Message(gameObject, (string)message[2], message.Skip(3).ToArray());
 			if (peerType == NetworkPeerType.Server || sender == player.id)
 				foreach (var link in links.Where(l => l.Key != sender && (peerType == NetworkPeerType.Client || Receives(l.Key)))) Write(link.Value, message);
 		}
