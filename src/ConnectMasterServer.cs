@@ -159,7 +159,7 @@ public class ConnectMasterServer : MonoBehaviour
 		if (Network.peerType == NetworkPeerType.Disconnected)
 		{
 			gameName = GUI.TextField(new Rect(220, 10, 290, 30), gameName, 15);
-			serverPort = UnityBuiltins.parseInt(GUI.TextField(new Rect(220, 40, 290, 30), serverPort.ToString(), 5));
+			if (int.TryParse(GUI.TextField(new Rect(220, 40, 290, 30), serverPort.ToString(), 5), out int port)) serverPort = port;
 			if (GUI.Button(new Rect(10, 10, 90, 30), "Start Server"))
 			{
 				Network.InitializeServer(7, serverPort, useNat);

@@ -31,6 +31,7 @@ public class LoginController:MonoBehaviour {
         done = true;
 }
     public IEnumerator getLogins(string username,string password){
+        done = false;
         string hash = Md5.Md5Sum(username + secretKey);
         string logins_url = getLoginsUrl+"username="+WWW.EscapeURL(username)+"&password2="+WWW.EscapeURL(password)+"&hash="+hash;
         WWW hs_get = new WWW(logins_url);
@@ -53,7 +54,7 @@ public class LoginController:MonoBehaviour {
                 yield return null;
             }
             print("done2");
-            if(error==false && pass!="\uFEFFWrong Password"){
+            if(error==false && pass!="\uFEFFWrong Password" && pass!="\uFEFFUsername not in database"){
                 print("logged in!");
                 
                 Info.username = username;
@@ -75,7 +76,6 @@ public class LoginController:MonoBehaviour {
                 yield return null;
             }
             print("Out of loop");
-            done = false;
             if(!error && pass== "\uFEFFUsername not in database"){
                 StartCoroutine(postLogin(username,password));
                 print("posting!");

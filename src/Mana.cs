@@ -30,7 +30,7 @@ public class Mana : MonoBehaviour {
 		mana = start;
 	}
 	void Update(){
-		mana+=regenAmt*Time.deltaTime;
+		if(regen) mana+=regenAmt*Time.deltaTime;
 	}
 	public void Main () {}
 }

@@ -10,7 +10,7 @@ public class Spawner : MonoBehaviour {
         
         Application.runInBackground = true;
         Screen.showCursor = false;
-        Random.seed = (int)Time.time;
+        Random.seed = (int)System.DateTime.Now.Ticks;
         x = Random.value * 1000 + 500;
         z = Random.value * 1000 + 500;
 		Instantiate(player,new Vector3(x, 310, z), Quaternion.identity);

@@ -105,8 +105,14 @@ public class BattleTests : SceneTest
 		spawner.pgraphics.AddComponent(typeof(NetworkView));
 		Frames(2);
 		Assert.Null(GameObject.Find("Spawner"));
-		GameObject.Find("Player(Clone)").transform.position = new Vector3(1, 2, 3);
+		var player = GameObject.Find("Player(Clone)");
+		var spawned = player.transform.position;
+		player.transform.position = new Vector3(1, 2, 3);
 		Frames(1);
 		Assert.Equal(new Vector3(1, 2 - 0.4f, 3), GameObject.Find("Graphics(Clone)").transform.position);
+		player.name = "";
+		Object.Instantiate(spawner.gameObject, default, default);
+		Frames(2, 0);
+		Assert.NotEqual(spawned, GameObject.Find("Player(Clone)").transform.position);
 	}
 }

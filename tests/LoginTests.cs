@@ -41,6 +41,8 @@ public class LoginTests : SceneTest, IDisposable
 		Assert.Equal("", Submit("ann", "", "Login", l => l.pass != "").pass);
 		Assert.Equal("\uFEFFWrong Password", Submit("ann", "wrong", "Login", l => l.pass != "").pass);
 		Assert.Contains("PasswordField: *****", Engine.screen);
+		Submit("ghost", "pw", "Login", l => l.pass.EndsWith("database"));
+		Assert.Equal("", Application.loadedLevelName);
 		Submit("ann", "secret", "Login", l => Application.loadedLevelName != "");
 		Assert.Equal(("Main Menu", "ann"), (Application.loadedLevelName, Info.username));
 	}

@@ -16,11 +16,6 @@ namespace Boo.Lang.Runtime
 
 namespace UnityScript.Lang
 {
-	public static class UnityBuiltins
-	{
-		public static int parseInt(string value) => int.Parse(value);
-	}
-
 	public static class UnityRuntimeServices
 	{
 		public static object Invoke(object target, string name, object[] args, Type scriptBaseType) => target.GetType().GetMethod(name).Invoke(target, args);
