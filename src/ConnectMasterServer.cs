@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Boo.Lang.Runtime;
 using UnityEngine;
-using UnityScript.Lang;
 
 [Serializable]
 public class ConnectMasterServer : MonoBehaviour
@@ -286,7 +284,7 @@ public class ConnectMasterServer : MonoBehaviour
 	public virtual IEnumerator OnConnectedToServer()
 	{
 		yield return new WaitForSeconds(0.5f);
-		UnityRuntimeServices.Invoke(gameObject.GetComponent("Chat"), "GText", new object[2] { Info.username + " has joined the game!", "@" }, typeof(MonoBehaviour));
+		((Chat)gameObject.GetComponent("Chat")).GText(Info.username + " has joined the game!", "@");
 	}
 
 	[RPC]
@@ -309,7 +307,7 @@ public class ConnectMasterServer : MonoBehaviour
 	{
 		if (player == Network.player)
 		{
-			RuntimeServices.SetProperty(typeof(Info), "team", team);
+			Info.team = team;
 		}
 	}
 
