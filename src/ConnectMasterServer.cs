@@ -171,25 +171,21 @@ public class ConnectMasterServer : MonoBehaviour
 				lastHostListRequest = Time.realtimeSinceStartup;
 				Debug.Log("Refresh Click");
 			}
-			HostData[] array = MasterServer.PollHostList();
-			int num = 0;
-			int length = array.Length;
-			for (int i = 0; i < length; i++)
+			int row = 0;
+			foreach (HostData host in MasterServer.PollHostList())
 			{
-				if (!filterNATHosts || !array[i].useNat)
+				if (!filterNATHosts || !host.useNat)
 				{
-					string text = array[i].gameName + " - " + array[i].connectedPlayers + " / " + array[i].playerLimit;
+					string text = host.gameName + " - " + host.connectedPlayers + " / " + host.playerLimit;
 					string ip = string.Empty;
-					string[] array3 = array[i].ip;
-					int length2 = array3.Length;
-					for (int num2 = 0; num2 < length2; num2++)
+					foreach (string address in host.ip)
 					{
-						ip = ip + array3[num2] + ":" + array[i].port + " ";
+						ip = ip + address + ":" + host.port + " ";
 					}
 					ip = ip + text;
-					if (GUI.Button(new Rect(10, num * 40 + 120, 500, 40), ip))
+					if (GUI.Button(new Rect(10, row * 40 + 120, 500, 40), ip))
 					{
-						useNat = array[i].useNat;
+						useNat = host.useNat;
 						if (useNat)
 						{
 							print("Using Nat punchthrough to connect");
@@ -198,9 +194,9 @@ public class ConnectMasterServer : MonoBehaviour
 						{
 							print("Connecting directly to host");
 						}
-						Network.Connect(array[i].ip, array[i].port);
+						Network.Connect(host.ip, host.port);
 					}
-					num++;
+					row++;
 				}
 			}
 			if (gameObject.GetComponent("Chat") != null)
@@ -233,18 +229,18 @@ public class ConnectMasterServer : MonoBehaviour
 				Network.incomingPassword = "SERVER_PASSWORD_PLACEHOLDER";
 				networkView.RPC("Load", RPCMode.All);
 			}
-			string arg3 = null;
+			string readyText = null;
 			if (ready)
 			{
-				arg3 = " (I Am Ready)";
+				readyText = " (I Am Ready)";
 			}
 			if (!ready)
 			{
-				arg3 = " (I Am Not Ready)";
+				readyText = " (I Am Not Ready)";
 			}
 			if (Network.peerType == NetworkPeerType.Client)
 			{
-				ready = GUI.Toggle(new Rect(10, 40, 210, 30), ready, " Toggle Ready" + arg3);
+				ready = GUI.Toggle(new Rect(10, 40, 210, 30), ready, " Toggle Ready" + readyText);
 				if (ready != oldready)
 				{
 					oldready = ready;
@@ -270,11 +266,8 @@ public class ConnectMasterServer : MonoBehaviour
 			yield break;
 		}
 		int count = 1;
-		NetworkPlayer[] array = Network.connections;
-		int length = array.Length;
-		for (int i = 0; i < length; i++)
+		foreach (NetworkPlayer networkPlayer in Network.connections)
 		{
-			NetworkPlayer networkPlayer = array[i];
 			count++;
 			networkView.RPC("UpdatePlayerNumber", RPCMode.Others, count, networkPlayer);
 			yield return null;
