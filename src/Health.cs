@@ -14,8 +14,7 @@ public class Health : MonoBehaviour
 		}
 		if (health == 0)
 		{
-			GameObject gameObject = GameObject.FindWithTag("MainCamera");
-			UnityEngine.Object.Destroy(gameObject);
+			UnityEngine.Object.Destroy(GameObject.FindWithTag("MainCamera"));
 		}
 		guiText.text = "Health: " + health.ToString();
 	}

@@ -19,13 +19,13 @@ public class Weapons : MonoBehaviour {
 			if(Mana.mana>=weapons[currentIndex].mana){
 				Mana.mana-=weapons[currentIndex].mana;
 
-				GameObject x = Network.Instantiate(weapons[currentIndex].ammo,new Vector3(transform.gameObject.transform.position.x, transform.gameObject.transform.position.y, transform.gameObject.transform.position.z+2),transform.gameObject.transform.rotation,4)as GameObject;
+				GameObject bullet = Network.Instantiate(weapons[currentIndex].ammo,new Vector3(transform.position.x, transform.position.y, transform.position.z+2),transform.rotation,4)as GameObject;
 				
-				BulletScript y=x.AddComponent(typeof(BulletScript))as BulletScript;
-				y.speed = weapons[currentIndex].speed;
-				y.damage = weapons[currentIndex].damage;
+				BulletScript bulletScript=bullet.AddComponent(typeof(BulletScript))as BulletScript;
+				bulletScript.speed = weapons[currentIndex].speed;
+				bulletScript.damage = weapons[currentIndex].damage;
 				if(weapons[currentIndex].onDeath!=null)
-				y.onDeath = weapons[currentIndex].onDeath;
+				bulletScript.onDeath = weapons[currentIndex].onDeath;
 			}
 		}
 	}
