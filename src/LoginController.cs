@@ -93,5 +93,4 @@ public class LoginController:MonoBehaviour {
         }
         GUI.Label(new Rect(10, 140, 300, 20), pass);
     }
-	public void Main () {}
 }

@@ -32,5 +32,4 @@ public class Mana : MonoBehaviour {
 	void Update(){
 		if(regen) mana+=regenAmt*Time.deltaTime;
 	}
-	public void Main () {}
 }

@@ -13,5 +13,4 @@ public class ShowPlayer : MonoBehaviour {
 		position.z = GameObject.FindWithTag("MainCamera").transform.position.z;
 		transform.position = position;
 	}
-	public void Main () {}
 }

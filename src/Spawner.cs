@@ -19,6 +19,5 @@ public class Spawner : MonoBehaviour {
        Destroy(gameObject);
 			
     }
-	public void Main () {}
 
 }

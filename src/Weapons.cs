@@ -38,5 +38,4 @@ public class Weapons : MonoBehaviour {
     {
         GUI.Label(new Rect(5, 15, 150, 50), weapons[currentIndex].name);
     }
-	public void Main () {}
 }
