@@ -32,7 +32,7 @@ public partial class Chat : MonoBehaviour
 
 	public virtual void OnGUI()
 	{
-		chatWindow = GUI.Window(1, chatWindow, new GUI.WindowFunction(ChatWindowGUI), "Chat");
+		chatWindow = GUI.Window(1, chatWindow, ChatWindowGUI, "Chat");
 	}
 
 	public virtual void ApplyTextLocal(string newText)

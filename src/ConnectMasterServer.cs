@@ -202,7 +202,7 @@ public class ConnectMasterServer : MonoBehaviour
 			if (gameObject.GetComponent("Chat") != null)
 			{
 				MasterServer.ClearHostList();
-				UnityEngine.Object.Destroy(gameObject.GetComponent("Chat"));
+				Destroy(gameObject.GetComponent("Chat"));
 				MasterServer.RequestHostList("WC2");
 				lastHostListRequest = Time.realtimeSinceStartup;
 				Debug.Log("Refresh Click");
@@ -215,7 +215,7 @@ public class ConnectMasterServer : MonoBehaviour
 			{
 				Network.Disconnect();
 				MasterServer.UnregisterHost();
-				UnityEngine.Object.Destroy(gameObject.GetComponent("Chat"));
+				Destroy(gameObject.GetComponent("Chat"));
 				testMessage = string.Empty;
 				TestConnection();
 			}

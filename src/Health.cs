@@ -14,7 +14,7 @@ public class Health : MonoBehaviour
 		}
 		if (health == 0)
 		{
-			UnityEngine.Object.Destroy(GameObject.FindWithTag("MainCamera"));
+			Destroy(GameObject.FindWithTag("MainCamera"));
 		}
 		guiText.text = "Health: " + health.ToString();
 	}

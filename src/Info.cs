@@ -11,7 +11,7 @@ public class Info : MonoBehaviour
 
 	public virtual void Start()
 	{
-		UnityEngine.Object.DontDestroyOnLoad(gameObject);
+		DontDestroyOnLoad(gameObject);
 	}
 
 	public virtual void Update()

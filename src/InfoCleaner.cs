@@ -6,6 +6,6 @@ public class InfoCleaner : MonoBehaviour
 {
 	public virtual void Start()
 	{
-		UnityEngine.Object.Destroy(GameObject.Find("Info"));
+		Destroy(GameObject.Find("Info"));
 	}
 }
